@@ -757,7 +757,7 @@ public class ExampleClouds : MonoBehaviour {
     
     DataPoints SaveIppFromKinect () {
         keyCount++;
-        // No ResetTimer here, so T counts seconds from the last capture that reset the timer.
+        ResetTimer();
         Debug.Log ("Keystroke O " + keyCount + " captured. T=" + getTimeStamp ());
         
         // Return DataPoints from reproject()
