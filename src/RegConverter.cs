@@ -102,10 +102,11 @@ public static class RegConverter {
         Func<Vector3, (int, int, int)> bin = p => ((int)Math.Floor(p.x / maxGap), (int)Math.Floor(p.y / maxGap), (int)Math.Floor(p.z / maxGap));
         for (int i = 0; i < v.Length; i++) {
             v[i] = new Vector3(xyz[0, i], xyz[1, i], xyz[2, i]);
-            if (!bins.ContainsKey(bin(v[i]))) {
-                bins[bin(v[i])] = new List<int>();
+            List<int> members;
+            if (!bins.TryGetValue(bin(v[i]), out members)) {
+                bins[bin(v[i])] = members = new List<int>();
             }
-            bins[bin(v[i])].Add(i);
+            members.Add(i);
         }
 
         bool[] taken = new bool[v.Length];
