@@ -73,7 +73,7 @@ public class RegRegistrar : MonoBehaviour {
         for (int i = 0; i < count; ++i) {
             for (int j = 0; j < count; ++j) {
                 guesses[i, j] = coarse.process(references[i], clusters[j], RegConverter.PositionVectorToMatrix(RegClusterList.list[j].center_of_mass));
-                errors[i, j] = MeanDistance(references[i], guesses[i, j], RegClusterList.list[j]);
+                errors[i, j] = MeanDistance(coarse, references[i], guesses[i, j], RegClusterList.list[j]);
             }
         }
         Dictionary<int, int> map = RegHelper.GetMinPermutationByMSE(count, errors);
@@ -94,15 +94,13 @@ public class RegRegistrar : MonoBehaviour {
     }
 
     // Mean distance from each point of the moved reference to the nearest point of the cluster
-    float MeanDistance(DataPoints reference, SWIGTYPE_p_Eigen__MatrixT_float_Eigen__Dynamic_Eigen__Dynamic_t move, RegCluster cluster) {
-        float[,] xyz = RegConverter.MatrixToArray2d(reference.features, 1, 1f);
+    float MeanDistance(ICP icp, DataPoints reference, SWIGTYPE_p_Eigen__MatrixT_float_Eigen__Dynamic_Eigen__Dynamic_t move, RegCluster cluster) {
+        DataPoints moved = new DataPoints(RegConverter.ArrayToMatrix(RegConverter.MatrixToArray(reference.features), 4, reference.features.cols));
+        icp.transformations.apply(moved, move);
+        float[,] xyz = RegConverter.MatrixToArray2d(moved.features, 1, 1f);
         float sum = 0f;
         for (int i = 0; i < xyz.GetLength(1); i++) {
-            Vector3 p = Vector3.zero;
-            for (int r = 0; r < 3; r++) {
-                p += new Vector3(move[0, r], move[1, r], move[2, r]) * xyz[r, i];
-            }
-            p += new Vector3(move[0, 3], move[1, 3], move[2, 3]);
+            Vector3 p = new Vector3(xyz[0, i], xyz[1, i], xyz[2, i]);
             float nearest = float.MaxValue;
             foreach (Vector3 v in cluster.vertices) {
                 nearest = System.Math.Min(nearest, Vector3.Distance(p, v));

@@ -21,7 +21,7 @@ public class KinectTests : SceneTest {
         Assert.Contains("No Kinect data.", Run("K"));
         WriteFrame();
         Run("K");
-        var points = Load("kinect_1.vtk");
+        var points = Points(PM.DataPoints.load("kinect_1.vtk"));
         Assert.Equal(550, points.Count);
         // Pixel (150, 150) at 1000 mm
         Assert.True(Vector3.Distance(new Vector3(-106f * 1000f / 365f, 62f * 1000f / 365f, -1000f), points[0]) < 0.01f);
@@ -31,7 +31,7 @@ public class KinectTests : SceneTest {
     public void OSavesTheIppPointsInsideTheBox() {
         WriteFrame();
         Run("O");
-        var points = Load("ipp_400001.vtk");
+        var points = Points(PM.DataPoints.load("ipp_400001.vtk"));
         Assert.Equal(450, points.Count);
         Assert.All(points, p => Assert.Equal(-400f, p.z, 3));
     }
@@ -41,8 +41,8 @@ public class KinectTests : SceneTest {
         WriteFrame();
         string output = Run("U");
         Assert.Contains("Generated 2 IPP clusters.", output);
-        Assert.Equal(225, Load("ippcluster_000.vtk").Count);
-        Assert.Equal(225, Load("ippcluster_001.vtk").Count);
+        Assert.Equal(225, Points(PM.DataPoints.load("ippcluster_000.vtk")).Count);
+        Assert.Equal(225, Points(PM.DataPoints.load("ippcluster_001.vtk")).Count);
         Assert.False(File.Exists("ippcluster_002.vtk"));
         // Patch centres at pixels (157, 157) and (357, 157), 400 units away
         Assert.Contains("0: (-108.5, 60.3, -400.0)", output);

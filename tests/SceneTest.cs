@@ -31,13 +31,11 @@ public abstract class SceneTest {
     }
 
     protected static List<Vector3> Points(string name) {
-        var features = GameObject.Find(name).GetComponent<RegCloud>().points.features;
-        return Enumerable.Range(0, features.cols).Select(i => new Vector3(features[0, i], features[1, i], features[2, i])).ToList();
+        return Points(GameObject.Find(name).GetComponent<RegCloud>().points);
     }
 
-    protected static List<Vector3> Load(string path) {
-        var features = PM.DataPoints.load(path).features;
-        return Enumerable.Range(0, features.cols).Select(i => new Vector3(features[0, i], features[1, i], features[2, i])).ToList();
+    protected static List<Vector3> Points(PM.DataPoints data) {
+        return Enumerable.Range(0, data.features.cols).Select(i => new Vector3(data.features[0, i], data.features[1, i], data.features[2, i])).ToList();
     }
 
     // Lopsided random points around the origin
