@@ -71,12 +71,14 @@ namespace PM {
                 t = Matrix<double>.Build.Dense(4, 4, (r, c) => initial[r, c]);
             }
             double[][] moved = new double[n][];
+            for (int i = 0; i < n; i++) {
+                moved[i] = new double[3];
+            }
             int[] match = new int[n];
             double[] distance = new double[n];
             int[] order = new int[n];
             for (int iteration = 0; iteration < maxIterationCount; iteration++) {
                 for (int i = 0; i < n; i++) {
-                    moved[i] = moved[i] ?? new double[3];
                     for (int r = 0; r < 3; r++) {
                         moved[i][r] = t[r, 0] * read[0, i] + t[r, 1] * read[1, i] + t[r, 2] * read[2, i] + t[r, 3];
                     }
@@ -104,10 +106,12 @@ namespace PM {
                 }
                 var svd = h.Svd();
                 Matrix<double> v = svd.VT.Transpose();
-                if ((v * svd.U.Transpose()).Determinant() < 0) {
-                    v.SetColumn(2, -v.Column(2));
-                }
                 Matrix<double> rotation = v * svd.U.Transpose();
+                // A reflection is no rotation: flip the least axis
+                if (rotation.Determinant() < 0) {
+                    v.SetColumn(2, -v.Column(2));
+                    rotation = v * svd.U.Transpose();
+                }
                 Vector<double> translation = Vector<double>.Build.DenseOfArray(to) - rotation * Vector<double>.Build.DenseOfArray(from);
 
                 Matrix<double> step = Matrix<double>.Build.DenseIdentity(4);
