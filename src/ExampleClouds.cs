@@ -947,7 +947,7 @@ public class ExampleClouds : MonoBehaviour {
     //     K / O / U / V = Save whole Kinect frame / save IPP frame / save IPP clusters / view Kinect frame
     //     I / H / R / M = Run registration (no hint / position hint / current matrix / saved matrix)
     //     Q = Register against the registrar
-    //     S = Save current transformation
+    //     S / T = Save current transformation / load sample transformation
     //     P = Visualise sample transformation
     //     9 / 0 = Step through experimental conditions
     //     X = Load experiment preset
@@ -991,11 +991,11 @@ public class ExampleClouds : MonoBehaviour {
         // Transformation actions
             savedMatrix = currentMatrix;
             RegHelper.DebugLogMatrix(savedMatrix, "Saved current transformation");
-        } else if ( Input.GetKeyDown(KeyCode.L) ) {
+        } else if ( Input.GetKeyDown(KeyCode.T) ) {
             savedMatrix = getSampleMatrix();
             RegHelper.DebugLogMatrix(savedMatrix, "Load hint transformation");
         } else if ( Input.GetKeyDown(KeyCode.M) ) {
-            // savedMatrix is null until S or R is pressed, and a null starts ICP with no initial
+            // savedMatrix is null until S, R or T is pressed, and a null starts ICP with no initial
             // guess.
             TestIcpWithVisualisation(savedMatrix);
         } else if ( Input.GetKeyDown(KeyCode.P) ) {

@@ -113,7 +113,7 @@ namespace UnityEngine {
         }
     }
 
-    public enum KeyCode { None, Alpha0, Alpha9, C, H, I, K, L, M, O, P, Q, R, S, U, V, X }
+    public enum KeyCode { None, Alpha0, Alpha9, C, H, I, K, L, M, O, P, Q, R, S, T, U, V, X }
 
     public static class Time {
         private static readonly Stopwatch clock = Stopwatch.StartNew();
