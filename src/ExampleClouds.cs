@@ -377,25 +377,25 @@ public class ExampleClouds : MonoBehaviour {
 
     void TestIcpWithVisualisation(SWIGTYPE_p_Eigen__MatrixT_float_Eigen__Dynamic_Eigen__Dynamic_t initial = null) {
         // create new ICP chain
-        ICP igp = new ICP();
+        ICP icp = new ICP();
         
         // load config from YAML file, if supplied
         if (config != string.Empty) {
             // The YAML path is relative to folder, like the cloud files.
-            igp.loadFromYaml(folder + "/" + config);
+            icp.loadFromYaml(folder + "/" + config);
             
         // otherwise, use default config
         } else {
-            igp.setDefault();
+            icp.setDefault();
         }
         
         // compute resultant transformation of the Input Cloud to match the Reference Cloud
         if (initial == null) {
             // Without an initial guess ICP starts from its own default. With one, it refines from
             // that matrix.
-            currentMatrix = igp.process (readingInCloud.points, referenceCloud.points);
+            currentMatrix = icp.process (readingInCloud.points, referenceCloud.points);
         } else {
-            currentMatrix = igp.process (readingInCloud.points, referenceCloud.points, initial);
+            currentMatrix = icp.process (readingInCloud.points, referenceCloud.points, initial);
         }
         
 
@@ -403,29 +403,29 @@ public class ExampleClouds : MonoBehaviour {
         RegHelper.DebugLogMatrix(currentMatrix, "Transformation");
         
         // Apply the transformation to (a copy of) the Input Cloud
-        igp.transformations.apply(readingOutCloud.points, currentMatrix);
+        icp.transformations.apply(readingOutCloud.points, currentMatrix);
         readingOutCloud.ActivateAndRefresh();
     }
     
     void TestIcpWithVisualisation(string config, DataPoints reading, DataPoints reference, SWIGTYPE_p_Eigen__MatrixT_float_Eigen__Dynamic_Eigen__Dynamic_t initial = null) {
         // create new ICP chain
-        ICP igp = new ICP();
+        ICP icp = new ICP();
         
         // load config from YAML file, if supplied
         if (config != string.Empty) {
             // Here config is used as a full path. folder is not prefixed.
-            igp.loadFromYaml(config);
+            icp.loadFromYaml(config);
             
         // otherwise, use default config
         } else {
-            igp.setDefault();
+            icp.setDefault();
         }
         
         // compute resultant transformation of the Input Cloud to match the Reference Cloud
         if (initial == null) {
-            currentMatrix = igp.process (reading, reference);
+            currentMatrix = icp.process (reading, reference);
         } else {
-            currentMatrix = igp.process (reading, reference, initial);
+            currentMatrix = icp.process (reading, reference, initial);
         }
          
         // Warning! Can take many seconds and cause debug log problems!
@@ -714,8 +714,8 @@ public class ExampleClouds : MonoBehaviour {
 
     Dictionary<int, int> CoarseByWhole (List<DataPoints> refData, DataPoints readPoints) {
         // Apply simple coarse alignment based on the center of the cluster list
-        ICP igp = new ICP();
-        igp.loadFromYaml(folder + "/" + config);
+        ICP icp = new ICP();
+        icp.loadFromYaml(folder + "/" + config);
 
         Vector3 regMean = RegClusterList.GetCenter();
         // The negated centre of all clusters is used as the starting translation, so every
@@ -725,7 +725,7 @@ public class ExampleClouds : MonoBehaviour {
         
         List<Vector3> distances = new List<Vector3>(referenceList.Count);
         for (int i = 0; i < referenceList.Count; ++i) {
-            float[,] result = RegConverter.MatrixToArray2d (igp.process (refData [i], readPoints, shift), -1, 1.0f);
+            float[,] result = RegConverter.MatrixToArray2d (icp.process (refData [i], readPoints, shift), -1, 1.0f);
             
             // The translation is read from the last column of the 4x4 result.
             distances.Insert (i, new Vector3 (result [0, 3], result [1, 3], result [2, 3]));
