@@ -764,14 +764,14 @@ public class ExampleClouds : MonoBehaviour {
         DataPoints data = RegKinect.SensorToIpp(ippFactor, ippMin, ippMax);
         // Scales the factor into a four-digit tag, so 400 gives "40000". The tag and keyCount are
         // joined with no separator, so key count 3 saves "ipp_400003.vtk".
-        string silly = (ippFactor*100).ToString("0000"); // Like resolution
+        string resolution = (ippFactor*100).ToString("0000");
 
         if (data != null) {
             Debug.Log ("IPP data stored. T=" + getTimeStamp ());
             
-            data.save("ipp_" + silly + "" + keyCount + ".vtk");
+            data.save("ipp_" + resolution + keyCount + ".vtk");
 
-            Debug.Log ("IPP capture " + silly + "" + keyCount + " saved. T=" + getTimeStamp ());
+            Debug.Log ("IPP capture " + resolution + keyCount + " saved. T=" + getTimeStamp ());
         } else {
             Debug.Log("No Kinect/IPP data.");
         }
