@@ -585,8 +585,8 @@ public class ExampleClouds : MonoBehaviour {
                 c = Color.red;
             }
 
-            RegCloud xx = RegCloud.Instantiate(id + "-reference-" + name, objectNameCamera, c);
-            xx.Load (refData [i]);
+            RegCloud refCloud = RegCloud.Instantiate(id + "-reference-" + name, objectNameCamera, c);
+            refCloud.Load (refData [i]);
             Debug.Log ("Reference " + i + " (" + name + ") assigned color " + c);
 
             if (map.ContainsKey(i)) {
@@ -594,25 +594,25 @@ public class ExampleClouds : MonoBehaviour {
 
                     int j = map [i];
                     RegCluster cluster = RegClusterList.list [j];
-                    string id2 = id + "-clu" + j.ToString("00");
-                    string name2 = id2 + "-cluster-" + name + " (" + cluster.vertices.Count + " verts)";
-                    string name3 = id2 + "-transform-" + name;
-                    string name4 = id2 + "-result-" + name;
+                    string clusterId = id + "-clu" + j.ToString("00");
+                    string clusterName = clusterId + "-cluster-" + name + " (" + cluster.vertices.Count + " verts)";
+                    string transformName = clusterId + "-transform-" + name;
+                    string resultName = clusterId + "-result-" + name;
                     
                     Debug.Log("Color is now " + c);
-                    RegCloud xy = RegCloud.Instantiate(name2, objectNameCamera, c);
-                    xy.Load(cluster);
+                    RegCloud clusterCloud = RegCloud.Instantiate(clusterName, objectNameCamera, c);
+                    clusterCloud.Load(cluster);
                     
-                    RegCloud xz = RegCloud.Instantiate(name3, objectNameCamera, Color.black);
+                    RegCloud transformCloud = RegCloud.Instantiate(transformName, objectNameCamera, Color.black);
                     DataPoints testClus = RegConverter.ClusterToDataPoints(RegClusterList.list [j]);
                     // This applies the found transformation to a fresh copy of the cluster. The
-                    // cluster loaded into xy keeps its original points.
+                    // cluster loaded into clusterCloud keeps its original points.
                     icp.transformations.apply (testClus, results[i]);
-                    xz.Load(testClus);
+                    transformCloud.Load(testClus);
                     
                     // Save the result as a cube
                     GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                    go.name = name4;
+                    go.name = resultName;
                     go.transform.localScale = new Vector3(0.25f, 0.25f, 0.25f);
                     
                     RegTransform regTrans = RegConverter.MatrixToRegTransform(results[i]);
