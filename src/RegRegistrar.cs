@@ -87,7 +87,7 @@ public class RegRegistrar : MonoBehaviour {
             RegHelper.DebugLogMatrix(found, "Found " + names[i] + " in cluster " + j + " at:");
 
             fine.transformations.apply(references[i], found);
-            RegCloud cloud = RegCloud.Instantiate(names[i], "Main Camera", colors[i % 4]);
+            RegCloud cloud = RegCloud.Instantiate(names[i], "Main Camera", colors[i % colors.Length]);
             cloud.Load(references[i]);
             shown.Add(cloud);
         }
